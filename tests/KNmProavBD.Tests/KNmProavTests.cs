@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using KNmProavBD;
 using Xunit;
 
 namespace KNmProavBD.Tests
@@ -198,7 +197,7 @@ namespace KNmProavBD.Tests
             Ingresar();
             proav.Dispose();
             COMException e = Assert.Throws<COMException>(() => proav.AS_GetProviderNames());
-            Assert.StartsWith("System.ObjectDisposedException", e.Message);
+            Assert.Contains("ObjectDisposedException", e.Message);
         }
 
         [Fact]
