@@ -79,8 +79,12 @@ namespace KNmProavBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Each call builds a new channel and replaces the old one without closing it. Dispose
-            // only closes the channel that is current at that point.
+            // Each call builds a new channel. The one it replaces is aborted first, so that its
+            // connection does not stay open.
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 
