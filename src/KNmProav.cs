@@ -377,20 +377,18 @@ namespace KNmProavBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                // A dropped connection during login does not throw. It returns 0 with the message
-                // in p_txtError, and only the value 1 makes InicializaServer throw, so a reconnect
-                // that fails on the transport itself passes silently and the retried call then
-                // fails.
+                // A dropped connection during login does not throw. It returns 1, a failed login,
+                // with the message in p_txtError, so InicializaServer throws it as the COM error.
                 p_data_out = 0;
                 p_txtError = ce.Message;
-                return 0;
+                return 1;
 
             }
             catch (System.TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
 
             }
             catch (Exception ex)
