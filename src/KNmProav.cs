@@ -110,7 +110,7 @@ namespace KNmProavBD
                 throw new COMException(fe.Message, null);
 
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // Reconnects with the endpoint and login data saved by the last Set_Appserver and
                 // ProgramLogin, then retries once. A second communication failure on the retry
@@ -126,7 +126,7 @@ namespace KNmProavBD
                     return AS_ApplyUpdatesRet;
                 }
             }
-            catch (System.TimeoutException te)
+            catch (System.TimeoutException)
             {
 
                 InicializaServer();
@@ -179,7 +179,7 @@ namespace KNmProavBD
                 throw new COMException(fe.Message, null);
 
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
 
                 InicializaServer();
@@ -188,7 +188,7 @@ namespace KNmProavBD
                 return AS_GetRecordsRet;
 
             }
-            catch (System.TimeoutException te)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 AS_GetRecordsRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsArr, ref OwnerData);
@@ -218,7 +218,7 @@ namespace KNmProavBD
                 throw new COMException(fe.Message, null);
 
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // On a dropped connection this reconnects and retries once. A timeout is not
                 // retried; the caller instead gets the inactivity message.
@@ -251,7 +251,7 @@ namespace KNmProavBD
                 throw new COMException(fe.Message, null);
 
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -278,7 +278,7 @@ namespace KNmProavBD
                 throw new COMException(fe.Message, null);
 
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -306,7 +306,7 @@ namespace KNmProavBD
                 throw new COMException(fe.Message, null);
 
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -588,7 +588,7 @@ namespace KNmProavBD
             {
                 throw new COMException(fe.Message, null);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // The cast and the call are repeated inside the handler, because the locals in the
                 // try block are not in scope here. Each retry happens only once.
@@ -600,7 +600,7 @@ namespace KNmProavBD
                 return retorno;
 
             }
-            catch (System.TimeoutException te)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 object[] pDataINX = (object[])pDataIN;
