@@ -524,8 +524,7 @@ namespace KNmProavBD
             {
                 object[] pDataINX = (object[])pDataIN;
 
-                int retorno = com.GenerarRMT(pDataIN: pDataINX);
-                return retorno;
+                return com.GenerarRMT(pDataINX);
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -552,7 +551,7 @@ namespace KNmProavBD
             try
             {
                 object[] pDataINX = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN: pDataINX);
+                com.AsignaEmpresa(pDataINX);
             }
             catch (System.ServiceModel.FaultException fe)
             {
