@@ -46,8 +46,8 @@ namespace KNmProavBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// This is the user-facing text shown when a call fails with a timeout or a lost session.
@@ -67,7 +67,7 @@ namespace KNmProavBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror, null);
@@ -76,8 +76,8 @@ namespace KNmProavBD
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             // Each call builds a new channel. The one it replaces is aborted first, so that its
             // connection does not stay open.
